@@ -1,0 +1,33 @@
+using UnityEngine;
+
+public class FPSCounter : MonoBehaviour
+{
+    float updateInterval = 0.5F;
+    
+    private float accum;
+    
+    private int frames;
+    
+    private float timeleft;
+
+    void Start()
+    {
+        this.timeleft = this.updateInterval;
+    }
+    
+    void Update()
+    {
+        this.timeleft -= Time.deltaTime;
+        // This sums per-frame fps scaled by timeScale, so it reads 0 while paused. Frames of 0.02
+        // s add 50 each.
+        this.accum += Time.timeScale / Time.deltaTime;
+        this.frames++;
+        if (this.timeleft <= 0f)
+        {
+            base.print("fps: " + this.accum / (float)this.frames);
+            this.timeleft = this.updateInterval;
+            this.accum = 0f;
+            this.frames = 0;
+        }
+    }
+}
