@@ -255,7 +255,7 @@ namespace UnityEngine
 				if (d[i] == 0)
 				{
 					t1 = Math.Abs(o[i]) <= e[i] ? float.NegativeInfinity : float.PositiveInfinity;
-					t2 = -t1;
+					t2 = float.PositiveInfinity;
 				}
 				near = Math.Max(near, Math.Min(t1, t2));
 				far = Math.Min(far, Math.Max(t1, t2));
