@@ -80,6 +80,11 @@ public class SoundManager : MonoBehaviour {
 		
 		musicEnabled = IsMusingEnabled();
 		SaveMusicSetting(musicEnabled);
+		
+		// The background music loops for as long as music is on
+		backgroundSource.loop = true;
+		if(musicEnabled)
+			backgroundSource.Play();
 	}
 	
 	// Update is called once per frame
@@ -177,11 +182,13 @@ public class SoundManager : MonoBehaviour {
 	
 	public void OnMusicToggled(bool musicEnabled)
 	{
-		// If the music is muted - stop playing now
+		// If the music is muted - stop playing now, else start it again
 		this.musicEnabled = musicEnabled;
 		
 		// Stop only background sound. Sound effects are toggled separately
 		backgroundSource.Stop();
+		if(musicEnabled)
+			backgroundSource.Play();
 		
 		SaveMusicSetting(musicEnabled);
 	}

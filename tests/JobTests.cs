@@ -132,12 +132,17 @@ public class JobTests
 	[Fact]
 	public void M6_SoundAndMusicSwitchesSilenceAndAreKept()
 	{
-		Play("click Normal", "click Start", "click Pause", "click Sound", "click Resume");
+		Assert.Contains("[sound] music (loop)", output.ToString());
+		Assert.Contains("[sound] music (loop)", Play("click Normal", "click Start", "click Pause", "click Sound", "click Resume"));
 		Assert.DoesNotContain("[sound]", Cut(Fruits(true)[0]));
 		Play("click Pause", "click Sound", "click Resume");
 		Assert.Contains(" cut", Cut(Fruits(true)[0]));
-		Play("click Pause", "click Music", "click Sound");
+		Assert.Contains("[sound stops] music", Play("click Pause", "click Music"));
+		Assert.Contains("[sound] music (loop)", Play("click Music"));
+		Play("click Music", "click Sound");
+		output.GetStringBuilder().Clear();
 		Host.Start();
+		Assert.DoesNotContain("music", output.ToString());
 		Assert.False(Find<SoundManager>().musicEnabled || Find<SoundManager>().effectsEnabled);
 	}
 
