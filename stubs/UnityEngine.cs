@@ -115,7 +115,7 @@ namespace UnityEngine
 		/// Calls a script's method by name, as the engine's messages do, with the argument when the
 		/// method takes one. An exception is logged and the frame goes on.
 		/// </summary>
-		public static object Call(object target, string method, params object[] args)
+		internal static object Call(object target, string method, params object[] args)
 		{
 			for (Type t = target.GetType(); t != null; t = t.BaseType)
 			{

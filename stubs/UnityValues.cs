@@ -295,7 +295,6 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity;
-		public bool useGravity = true;
 		public bool isKinematic;
 		Collider contact;
 
@@ -319,10 +318,7 @@ namespace UnityEngine
 			{
 				return;
 			}
-			if (useGravity)
-			{
-				velocity += Physics.gravity * Time.fixedDeltaTime;
-			}
+			velocity += Physics.gravity * Time.fixedDeltaTime;
 			Vector3 next = transform.position + velocity * Time.fixedDeltaTime;
 			Collider touched = Object.FindObjectsOfType(typeof(Collider)).Cast<Collider>().FirstOrDefault(c => c.rigidbody == null && c.Gap(next) <= sphere.WorldRadius);
 			if (touched != null)
