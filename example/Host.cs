@@ -244,6 +244,7 @@ public static class Host
 		Obj("Gameplay Manager", score).AddComponent<GameplayManager>();
 		scoreKeeper.scoreLabel = Label("Score", inGame, "Score: 0");
 		scoreKeeper.remainingTimeLabel = Label("Time", inGame);
+		scoreKeeper.redTimeZone = 5;
 		scoreKeeper.floatingText = Obj("HUD Text").AddComponent<HUDText>();
 
 		FruitFactory fruitFactory = Kitchen<FruitFactory>();

@@ -18,9 +18,9 @@ public class FPSCounter : MonoBehaviour
     void Update()
     {
         this.timeleft -= Time.deltaTime;
-        // This sums per-frame fps scaled by timeScale, so it reads 0 while paused. Frames of 0.02
-        // s add 50 each.
-        this.accum += Time.timeScale / Time.deltaTime;
+        // This sums per-frame fps scaled by timeScale, so a paused frame, whose deltaTime is 0,
+        // adds 0. Frames of 0.02 s add 50 each.
+        this.accum += Time.deltaTime > 0f ? Time.timeScale / Time.deltaTime : 0f;
         this.frames++;
         if (this.timeleft <= 0f)
         {

@@ -160,6 +160,7 @@ public class Fruit : MonoBehaviour
 	{
 		if(!this.fellOnTable && collision.collider.Equals(this.counterCollider))
 		{
+			this.fellOnTable = true;
 			this.gameManager.OnFruitFellOnTable();
 		}
 	}

@@ -123,11 +123,11 @@ public class ScoreKeeper : MonoBehaviour {
 		remainingTimeLabel.text = timeRemaining.ToString("n0");
 		
 		// Animate the colour where necessary
-		if(timeRemaining > greenTimeZone)
+		if(timeRemaining > yellowTimeZone)
 		{
 			remainingTimeLabel.color = Color.green;
 		}
-		else if(timeRemaining > yellowTimeZone)
+		else if(timeRemaining > redTimeZone)
 		{
 			remainingTimeLabel.color = Color.yellow;
 		}

@@ -193,6 +193,10 @@ public class JobTests
 		string fell = Play("click Remove", string.Format(CultureInfo.InvariantCulture, "touch {0} {1} 20 20", p.x, p.y), "wait 1");
 		Assert.Matches(@"\[sound\] (fall|thud)", fell);
 		Assert.False(Find<FruitFactory>().IsOnBoard(piece.transform));
+		// A bounce touches the counter again, but the piece fell only once
+		output.GetStringBuilder().Clear();
+		piece.OnCollisionEnter(new Collision { collider = Find<FruitFactory>().counterCollider });
+		Assert.DoesNotContain("[sound]", output.ToString());
 
 		// Three slices a fruit: the batch's full score, less a point for the removed piece and one
 		// for each piece short
@@ -230,10 +234,11 @@ public class JobTests
 		Assert.Equal("30", clock.text);
 		Assert.Equal(Color.green, clock.color);
 		Play("wait 10");
-		Assert.Equal(Color.yellow, clock.color);
+		Assert.Equal(Color.green, clock.color);
 		Play("wait 10");
-		Assert.Equal(Color.red, clock.color);
+		Assert.Equal(Color.yellow, clock.color);
 		Assert.Contains("[sound] ticking (loop)", Play("wait 6"));
+		Assert.Equal(Color.red, clock.color);
 		Assert.Contains("[sound stops] ticking", Play("click Remove"));
 
 		Host.Start();
