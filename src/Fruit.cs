@@ -181,8 +181,8 @@ public class Fruit : MonoBehaviour
 	{
 		// Only the first piece gets the explosion force of 35 with radius 3, centred on its own
 		// position.
-		GameObject gameObject = newGameObjects[0];
-		gameObject.rigidbody.AddExplosionForce(35f, gameObject.transform.position, 3f);
+		GameObject firstPiece = newGameObjects[0];
+		firstPiece.rigidbody.AddExplosionForce(35f, firstPiece.transform.position, 3f);
 		if (!this.isTutorialMode)
 		{
 			// In game mode only a split into exactly two pieces counts as a cut.
@@ -196,34 +196,28 @@ public class Fruit : MonoBehaviour
 				{
 					this.gameManager.OnTargetFruitCut(this);
 				}
-				bool flag = this.fruitFactory.OnFruitSliceWithId(this.fruitRegisterId);
-				if (!flag)
+				if (!this.fruitFactory.OnFruitSliceWithId(this.fruitRegisterId))
 				{
-					GameObject[] array = newGameObjects;
-					for (int i = 0; i < array.Length; i++)
+					for (int i = 0; i < newGameObjects.Length; i++)
 					{
-						GameObject gameObject2 = array[i];
-						gameObject2.layer = 12;
+						newGameObjects[i].layer = SliceUpdateHandler.uncuttableLayer;
 					}
 				}
 				// Clearing this leaves only the first piece able to report a table landing.
-				Fruit component = newGameObjects[1].GetComponent<Fruit>();
-				if (component != null)
+				Fruit secondPiece = newGameObjects[1].GetComponent<Fruit>();
+				if (secondPiece != null)
 				{
-					component.counterCollider = null;
+					secondPiece.counterCollider = null;
 				}
 			}
 		}
 		else
 		{
-			bool flag2 = this.tutorialFruitFactory.OnFruitSliceWithId(this.fruitRegisterId);
-			if (!flag2)
+			if (!this.tutorialFruitFactory.OnFruitSliceWithId(this.fruitRegisterId))
 			{
-				GameObject[] array2 = newGameObjects;
-				for (int j = 0; j < array2.Length; j++)
+				for (int i = 0; i < newGameObjects.Length; i++)
 				{
-					GameObject gameObject3 = array2[j];
-					gameObject3.layer = 12;
+					newGameObjects[i].layer = SliceUpdateHandler.uncuttableLayer;
 				}
 			}
 			this.tutorialGameManager.OnFruitCut(newGameObjects);

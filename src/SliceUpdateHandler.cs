@@ -8,7 +8,7 @@ using System.Collections.Generic;
 public class SliceUpdateHandler
 {
 	// Pieces that may not be cut again are put on this layer, and the rays pass through it
-	const int uncuttableLayer = 12;
+	public const int uncuttableLayer = 12;
 	
 	public class CollisionResult
 	{
