@@ -24,7 +24,7 @@ public class FPSCounter : MonoBehaviour
         this.frames++;
         if (this.timeleft <= 0f)
         {
-            base.print("fps: " + this.accum / (float)this.frames);
+            base.print("fps: " + this.accum / this.frames);
             this.timeleft = this.updateInterval;
             this.accum = 0f;
             this.frames = 0;
