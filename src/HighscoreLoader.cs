@@ -21,7 +21,7 @@ public class Highscore
 /// </summary>
 public static class HighscoreLoader
 {
-	const int tableSize = 3;
+	public const int tableSize = 3;
 	
 	static string Key(SliceGameManager.GameMode gameMode, int row, string field)
 	{

@@ -121,7 +121,7 @@ public class MainMenuManager : MonoBehaviour {
 	/// </summary>
 	private void FillLabelsWithData(List<Highscore> scores, UILabel[] gameModeLabels)
 	{
-		for(int i = 0; i < 3; i++)
+		for(int i = 0; i < HighscoreLoader.tableSize; i++)
 		{
 			UILabel nameLabel = gameModeLabels[i * 2];
 			UILabel scoreLabel = gameModeLabels[i * 2 + 1];

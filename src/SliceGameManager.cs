@@ -250,7 +250,7 @@ public class SliceGameManager : MonoBehaviour {
 		int highscorePosition = HighscoreLoader.ScorePositionInTableForMode(currentScore, gameMode);
 		
 		// The user scored a new high score! Allow the user to input his name and save the score
-		if(highscorePosition < 3)
+		if(highscorePosition < HighscoreLoader.tableSize)
 		{	
 			ShowHighScoreMenu();
 		}
@@ -393,7 +393,7 @@ public class SliceGameManager : MonoBehaviour {
 		int highscorePosition = HighscoreLoader.ScorePositionInTableForMode(currentScore, gameMode);
 		// Check if this is a new high score		
 		if(currentScore != 0 &&
-			highscorePosition < 3)
+			highscorePosition < HighscoreLoader.tableSize)
 		{
 			SetGameState(GameState.GameOver);
 			
