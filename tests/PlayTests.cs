@@ -7,13 +7,13 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// One test a job, each played through the host's scenes with typed commands, as a player would.
+/// One test for each thing a player can do, played through the host's scenes with typed commands.
 /// </summary>
-public class JobTests
+public class PlayTests
 {
 	StringWriter output = new StringWriter();
 
-	public JobTests()
+	public PlayTests()
 	{
 		Console.SetOut(output);
 		UnityEngine.Random.seed = 1;
@@ -78,7 +78,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void M1_ModeButtonsOpenTheGameInThatMode()
+	public void ModeButtonsOpenTheGameInThatMode()
 	{
 		foreach (string mode in new[] { "Sixty Seconds", "Endless", "Normal" })
 		{
@@ -90,7 +90,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void M2_FirstLaunchOpensHowToPlayOnce()
+	public void FirstLaunchOpensHowToPlayOnce()
 	{
 		PlayerPrefs.DeleteAll();
 		Host.Start();
@@ -100,7 +100,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void M3_HighScoresShowTheBestThreeOfEachMode()
+	public void HighScoresShowTheBestThreeOfEachMode()
 	{
 		HighscoreLoader.InsertHighscoreToTable("Ann", 40, 0, SliceGameManager.GameMode.Endless);
 		string shown = Play("click High Scores");
@@ -114,7 +114,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void M4_EscapeClosesHighScoresElseQuits()
+	public void EscapeClosesHighScoresElseQuits()
 	{
 		Play("click High Scores", "key escape");
 		Assert.True(Shown("Main Menu"));
@@ -124,13 +124,13 @@ public class JobTests
 	}
 
 	[Fact]
-	public void M5_FacebookOpensThePage()
+	public void FacebookOpensThePage()
 	{
 		Assert.Contains("[browser] http://www.facebook.com/", Play("click Facebook"));
 	}
 
 	[Fact]
-	public void M6_SoundAndMusicSwitchesSilenceAndAreKept()
+	public void SoundAndMusicSwitchesSilenceAndAreKept()
 	{
 		Assert.Contains("[sound] music (loop)", output.ToString());
 		Assert.Contains("[sound] music (loop)", Play("click Normal", "click Start", "click Pause", "click Sound", "click Resume"));
@@ -147,7 +147,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void G1_StartShowsTheFirstBatch()
+	public void StartShowsTheFirstBatch()
 	{
 		string shown = Play("click Normal", "click Start");
 		Assert.Equal(SliceGameManager.GameState.Slicing, State);
@@ -158,7 +158,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void G2_SwipeSplitsFruitUpToItsSliceLimit()
+	public void SwipeSplitsFruitUpToItsSliceLimit()
 	{
 		Play("click Normal", "click Start");
 		while (Fruits(false).Length == 0)
@@ -181,7 +181,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void G3_PieceDraggedOffTheBoardLeavesTheBatch()
+	public void PieceDraggedOffTheBoardLeavesTheBatch()
 	{
 		Play("click Normal", "click Start", "wait 1");
 		int targets = Fruits(true).Length, distractions = Fruits(false).Length;
@@ -205,7 +205,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void G4_TurningInScoresTheBatchAndStartsANewOne()
+	public void TurningInScoresTheBatchAndStartsANewOne()
 	{
 		Play("click Endless", "click Start");
 		// Turn in uncut batches until one wants a single cut of a single fruit
@@ -227,7 +227,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void G5_ClockCountsDownInTimedModesOnly()
+	public void ClockCountsDownInTimedModesOnly()
 	{
 		Play("click Normal", "click Start");
 		UILabel clock = Label("Time");
@@ -252,7 +252,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void G6_TimeOutShowsGameOverOrHighScoreEntry()
+	public void TimeOutShowsGameOverOrHighScoreEntry()
 	{
 		Play("click Normal", "click Start", "wait 31");
 		Assert.True(Shown("Game Over"));
@@ -266,7 +266,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void G7_HighScoreEntrySavesOrCancels()
+	public void HighScoreEntrySavesOrCancels()
 	{
 		ScoreABatch();
 		Play("wait 35", "type Eve", "click Save");
@@ -286,7 +286,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void G8_PauseResumeRestartAndQuit()
+	public void PauseResumeRestartAndQuit()
 	{
 		Play("click Sixty Seconds", "click Start", "click Remove", "key escape");
 		Assert.True(Shown("Pause Menu"));
@@ -303,7 +303,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void G9_BoardTiltsWithTheAccelerometerAndEasesBack()
+	public void BoardTiltsWithTheAccelerometerAndEasesBack()
 	{
 		Play("tilt 0 0", "click Normal", "wait 1", "tilt 0.5 0", "wait 0.5");
 		Transform board = Find<CuttingBoardTilt>().transform;
@@ -314,7 +314,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void G10_FpsCounterLogsTheFrameRate()
+	public void FpsCounterLogsTheFrameRate()
 	{
 		StringWriter log = new StringWriter();
 		TextWriter error = Console.Error;
@@ -325,7 +325,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void G11_ViewportCameraTakesTheRectBetweenItsCorners()
+	public void ViewportCameraTakesTheRectBetweenItsCorners()
 	{
 		Play("click Normal");
 		Camera viewport = Find<UIViewport>().camera;
@@ -334,7 +334,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void T1_HowToPlaySlicesTheTutorialFruit()
+	public void HowToPlaySlicesTheTutorialFruit()
 	{
 		Play("click How to Play");
 		Assert.Contains("Pieces: 2 pieces", Cut(Fruits(false)[0]));
