@@ -190,7 +190,7 @@ public class Fruit : MonoBehaviour
 			{
 				if (!this.isGameTarget)
 				{
-					this.gameManager.OnDisctractionFruitCut(this);
+					this.gameManager.OnDistractionFruitCut(this);
 				}
 				else
 				{

@@ -139,11 +139,11 @@ public class ScoreKeeper : MonoBehaviour {
 	
 	public void OnNewBatchCreated(int initialFruitCount, int targetCount, int initialDistractionFruitCount)
 	{	
-		int maxNumbermOfSlices = gameplayManager.maxNumberOfSingleFruitSlices;
+		int maxNumberOfSlices = gameplayManager.maxNumberOfSingleFruitSlices;
 		
 		// The batch starts at its maximum score, and each mistake subtracts from it. Example: 3
 		// slices max, 2 fruit, target 4, 1 distraction gives 3*2 + 4 + 3*1 = 13.
-		maxBatchScore = maxNumbermOfSlices * initialFruitCount + targetCount + maxNumbermOfSlices * initialDistractionFruitCount;
+		maxBatchScore = maxNumberOfSlices * initialFruitCount + targetCount + maxNumberOfSlices * initialDistractionFruitCount;
 		// Reset the score for this batch
 		batchScore = maxBatchScore;
 		totalInitialFruitCount = initialFruitCount + initialDistractionFruitCount;
@@ -310,7 +310,7 @@ public class ScoreKeeper : MonoBehaviour {
 		// Play sound in the game manager
 	}
 	
-	public void OnDisctracionCut()
+	public void OnDistractionCut()
 	{
 		distractionWasCut = true;
 		// decrease the batch score

@@ -218,9 +218,9 @@ public class SliceGameManager : MonoBehaviour {
 		soundManager.PlayFruitSound(fruitCut);
 	}
 	
-	public void OnDisctractionFruitCut(Fruit fruitCut)
+	public void OnDistractionFruitCut(Fruit fruitCut)
 	{
-		scoreKeeper.OnDisctracionCut();
+		scoreKeeper.OnDistractionCut();
 		soundManager.OnDistractionFruitSliced();
 	}
 	

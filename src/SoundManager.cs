@@ -37,7 +37,7 @@ public class SoundManager : MonoBehaviour {
 	/// </summary>
 	public long minimumDelayBetweenTargetSliceEffects = 200; // in ms
 
-	long lastSliceOccuranceTime;
+	long lastSliceOccurrenceTime;
 	
 	ScoreKeeper scoreKeeper;
 	SliceGameManager gameManager;
@@ -78,7 +78,7 @@ public class SoundManager : MonoBehaviour {
 		effectsEnabled = IsSoundEnabled();
 		SaveSoundSetting(effectsEnabled);
 		
-		musicEnabled = IsMusingEnabled();
+		musicEnabled = IsMusicEnabled();
 		SaveMusicSetting(musicEnabled);
 		
 		// The background music loops for as long as music is on
@@ -130,12 +130,12 @@ public class SoundManager : MonoBehaviour {
 		
 		long now = (long)(Time.time * 1000);
 		// Drops repeat triggers within 200 ms, for example one cut hitting several colliders.
-		if(now - lastSliceOccuranceTime < minimumDelayBetweenTargetSliceEffects)
+		if(now - lastSliceOccurrenceTime < minimumDelayBetweenTargetSliceEffects)
 		{
 			return;
 		}
 		
-		lastSliceOccuranceTime = now;
+		lastSliceOccurrenceTime = now;
 		
 		if(targetSliceEffect != null)
 		{
@@ -250,7 +250,7 @@ public class SoundManager : MonoBehaviour {
 		}
 	}
 	
-	public bool IsMusingEnabled()
+	public bool IsMusicEnabled()
 	{
 		return PlayerPrefs.GetInt(MusicPlayerPrefKey, 1) == 1;
 	}

@@ -386,7 +386,7 @@ public class PlayTests
 
 		keeper.OnNewBatchCreated(1, 2, 1);
 		keeper.OnTargetCut();
-		keeper.OnDisctracionCut();
+		keeper.OnDistractionCut();
 		keeper.OnBatchFinished(2, 2, out perfect);
 		Assert.False(perfect);
 		Assert.Contains("Incorrect fruit cut!", output.ToString());
